@@ -1,0 +1,11 @@
+using Xamarin.Forms;
+
+namespace Defiant.Views
+{
+	public class LightListView : ListView
+	{
+		public LightListView()
+		{
+		}
+	}
+}

@@ -1,0 +1,10 @@
+using Defiant;
+using Xamarin.Forms;
+
+namespace Defiant.Interface
+{
+    public interface IBluetoothDetector
+    {
+        bool MustShowWarningAlert();
+    }
+}

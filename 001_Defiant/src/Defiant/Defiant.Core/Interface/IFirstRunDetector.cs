@@ -1,0 +1,7 @@
+namespace Defiant
+{
+    public interface IFirstRunDetector
+    {
+        bool IsFirstRun();
+    }
+}

@@ -1,0 +1,9 @@
+using Xamarin.Forms;
+
+namespace Defiant
+{
+    public interface IImageHelper
+    {
+        string SaveImage(string mediaPath);
+    }
+}

@@ -1,0 +1,9 @@
+using System.Globalization;
+
+namespace Defiant.Interface
+{
+    public interface ILocalize
+    {
+        CultureInfo GetCultureInfo();
+    }
+}

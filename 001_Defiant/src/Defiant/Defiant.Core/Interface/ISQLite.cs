@@ -1,0 +1,9 @@
+using SQLite.Net;
+
+namespace Defiant.Interface
+{
+    public interface ISQLite
+    {
+        SQLiteConnection GetConnection();
+    }
+}

@@ -1,0 +1,7 @@
+namespace Defiant.Interface
+{
+    public interface IStatusBarHelper
+    {
+        void SetStatusBarColor();
+    }
+}

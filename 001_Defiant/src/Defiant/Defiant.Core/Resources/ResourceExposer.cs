@@ -1,0 +1,7 @@
+namespace Defiant.Resources
+{
+    public static class ResourceExposer
+    {
+        public static string Delete = DefiantResources.Delete;
+    }
+}

@@ -1,0 +1,12 @@
+using System;
+using Robotics.Mobile.Core.Bluetooth.LE;
+
+namespace Defiant.Events
+{
+	public class LightToggledEventArgs : EventArgs
+	{
+	    public IDevice Device { get; set; }
+
+	    public bool IsOn { get; set; }
+	}
+}

@@ -1,0 +1,32 @@
+using Android.App;
+using Android.Content;
+using Android.Preferences;
+using Xamarin.Forms;
+
+namespace Defiant.Droid.Implementation
+{
+    public class FirstRunDetector : IFirstRunDetector
+    {
+        const string PREFS_NAME = "MyPrefsFile";
+        readonly ISharedPreferences _preferences;
+        readonly ISharedPreferencesEditor _editor;
+        
+        public FirstRunDetector()
+        {
+           _preferences = PreferenceManager.GetDefaultSharedPreferences(Forms.Context.ApplicationContext);
+            _editor = _preferences.Edit();
+        }
+        public bool IsFirstRun()
+        {
+            bool launchedBefore = _preferences.GetBoolean("LaunchedBeforeKey", false);
+            if (!launchedBefore)
+            {
+                _editor.PutBoolean("LaunchedBeforeKey", true);
+                _editor.Commit();
+            }
+
+            return !launchedBefore;
+        }
+        
+    }
+}

@@ -1,0 +1,26 @@
+using System.IO;
+using Defiant.Interface;
+using SQLite.Net;
+using SQLite.Net.Platform.XamarinAndroid;
+
+namespace Defiant.Droid.Implementation
+{
+    public class SQLite : ISQLite
+    {
+        public SQLite()
+        {
+        }
+
+        public SQLiteConnection GetConnection()
+        {
+            var documentsPath = System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal);
+            var path = Path.Combine(documentsPath, "Defiant.db3");
+
+            var platform = new SQLitePlatformAndroid();
+            var conn = new SQLiteConnection(platform, path);
+            // Return the database connection 
+
+            return conn;
+        }
+    }
+}

@@ -1,0 +1,14 @@
+using Defiant.Interface;
+
+namespace Defiant.Droid.Implementation
+{
+    public class StatusBarHelper : IStatusBarHelper
+	{
+		public StatusBarHelper ()
+		{}
+
+		public void SetStatusBarColor()
+		{
+		}
+    }
+}

@@ -1,0 +1,23 @@
+using System.ComponentModel;
+using Android.Widget;
+using Xamarin.Forms;
+using AButtonRenderer = Xamarin.Forms.Platform.Android.ButtonRenderer;
+
+namespace Defiant.Droid.Renderers
+{
+	public class ButtonRenderer : AButtonRenderer
+    {
+		protected override void OnElementPropertyChanged(object sender, PropertyChangedEventArgs e)
+		{
+			if (e.PropertyName == VisualElement.IsVisibleProperty.PropertyName)
+			{
+				var attributedText = sender as Xamarin.Forms.Button;
+				if (attributedText != null && attributedText.IsVisible == true)
+				{
+					Control.Text = Control.Text;
+				}
+			}
+            base.OnElementPropertyChanged(sender, e);
+        }
+	}
+}
