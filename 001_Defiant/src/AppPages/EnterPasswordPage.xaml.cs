@@ -48,7 +48,7 @@ namespace Defiant
             {
                 Xamarin.Forms.Device.BeginInvokeOnMainThread(ActivityIndicatorOff);
                 var device = _viewModel.SavedDevice;
-                device = device ?? new Device() { Name = _viewModel.Name, Guid = _viewModel.BluetoothDevice.ID };
+                device = device ?? new Data.Device() { Name = _viewModel.Name, Guid = _viewModel.BluetoothDevice.ID };
                 device.Password = PasswordEntry.Text;
 
                 _db.SaveDevice(device);

@@ -77,7 +77,7 @@ namespace Defiant
             }
             await _viewModel.SetName(NameEntry.Text);
 
-            Device save = new Device();
+            Data.Device save = new Data.Device();
             save.Guid = _viewModel.Id;
             save.Name = NameEntry.Text;
             save.Password = PasswordEntry.Text;

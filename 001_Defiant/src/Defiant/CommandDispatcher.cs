@@ -29,6 +29,41 @@ namespace Defiant
 			return characteristic;
 		}
 
+		public LightListener Listener { get; private set; }
+
+		// Connects the adapter to the light; throws when the light can't be reached.
+		public async Task Connect ()
+		{
+			var adapter = App.GetAdapter ();
+			var connected = new TaskCompletionSource<bool> ();
+			EventHandler<DeviceConnectionEventArgs> succeeded = (sender, e) => {
+				if (e.Device.ID == _device.ID)
+					connected.TrySetResult (true);
+			};
+			EventHandler<DeviceConnectionEventArgs> failed = (sender, e) => {
+				if (e.Device.ID == _device.ID)
+					connected.TrySetException (new Exception ("Unable to connect to light."));
+			};
+			adapter.DeviceConnected += succeeded;
+			adapter.DeviceDisconnected += failed;
+			try {
+				adapter.ConnectToDevice (_device);
+				await connected.Task;
+			} finally {
+				adapter.DeviceConnected -= succeeded;
+				adapter.DeviceDisconnected -= failed;
+			}
+		}
+
+		// Listens to the light's answers.
+		public async Task Subscribe ()
+		{
+			var service = await _device.GetServiceAsync (Constants.Services.LightCommand);
+			var characteristic = await service.GetCharacteristicAsync (Constants.Characteristics.Listen);
+			Listener = new LightListener (_device);
+			await Listener.StartListening (characteristic);
+		}
+
 		public async Task Disconnect ()
 		{
 			var characteristic = await GetCommandCharacteristic ();

@@ -9,6 +9,10 @@ namespace Defiant
     public const string LaunchedBeforePreferenceKey = "LaunchedBeforeKey";
     public const int TimeoutMinutes = 3;
     public const int ConnectionTimeoutSeconds = 30;
+    // longer than the 30 seconds ScanPage waits for a light's answer, so that wait ends first
+    public const int WindowsPhoneTimeoutSeconds = 45;
+    public const int AndroidTimeoutSeconds = 45;
+    public const int AppleTimeoutSeconds = 45;
 
     public static class Colors
     {

@@ -1,7 +1,7 @@
 using System;
 using SQLite.Net.Attributes;
 
-namespace Defiant
+namespace Defiant.Data
 {
   public class Device
   {

@@ -1,6 +1,7 @@
 using System.Linq;
 using Defiant.Views;
 using Xamarin.Forms;
+using Device = Xamarin.Forms.Device;
 using System.Collections.ObjectModel;
 using Defiant.Events;
 using Defiant.Data;

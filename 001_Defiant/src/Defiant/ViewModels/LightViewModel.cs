@@ -39,7 +39,7 @@ namespace Defiant.ViewModels
         private ImageSource _image;
         private bool _on;
         private bool _isConfigured;
-        private Device _savedDevice;
+        private Data.Device _savedDevice;
         private LightListener _lightListener;
         private CommandDispatcher _commandDispatcher;
         private IDevice _connectedDevice;
@@ -53,7 +53,7 @@ namespace Defiant.ViewModels
 
         #endregion
 
-        public LightViewModel(Device device)
+        public LightViewModel(Data.Device device)
             : this()
         {
             Id = device.Guid;
@@ -110,6 +110,9 @@ namespace Defiant.ViewModels
 
         public async Task<bool> Connect(int? timeoutSeconds = null)
         {
+            if (IsConnected)
+                return true;
+
             if (timeoutSeconds == null)
                 timeoutSeconds = new OnPlatform<int>() {
                     WinPhone = Constants.WindowsPhoneTimeoutSeconds,
@@ -134,8 +137,18 @@ namespace Defiant.ViewModels
                     ++tryCount;
                     try
                     {
+                        IsConnecting = true;
+                        _commandDispatcher = new CommandDispatcher(_bluetoothDevice);
                         await _commandDispatcher.Connect();
                         await _commandDispatcher.Subscribe();
+                        _lightListener = _commandDispatcher.Listener;
+                        _lightListener.LightToggled += OnLightToggled;
+                        _lightListener.ConfigurationDetected += OnConfigurationDetected;
+                        _lightListener.PasswordChecked += OnPasswordChecked;
+                        _lightListener.Restored += OnRestored;
+                        _lightListener.SettingsDetected += OnSettingsDetected;
+                        _connectedDevice = _bluetoothDevice;
+                        _adapter.DeviceDisconnected += DeviceDisconnected;
                         return true;
                     }
                     catch (Exception)
@@ -150,6 +163,10 @@ namespace Defiant.ViewModels
                         {
                             await Task.Delay(TimeSpan.FromSeconds(remainingSeconds > 2 ? 2 : remainingSeconds), token);
                         }
+                    }
+                    finally
+                    {
+                        IsConnecting = false;
                     }
                 }
             } while (DateTime.UtcNow < endTime);
@@ -621,7 +638,7 @@ namespace Defiant.ViewModels
             }
         }
 
-        public Device SavedDevice
+        public Data.Device SavedDevice
         {
             get { return _savedDevice; }
             set
