@@ -153,6 +153,15 @@ namespace Xamarin.Forms
             _stack.Remove(page);
         }
 
+        // The phone's back button.
+        internal void SendBackButtonPressed()
+        {
+            if (_modalStack.Count > 0)
+                Change(() => _modalStack.RemoveAt(_modalStack.Count - 1));
+            else if (_stack.Count > 1)
+                Change(() => _stack.RemoveAt(_stack.Count - 1));
+        }
+
         Task Change(Action change)
         {
             var old = CurrentPage;

@@ -126,7 +126,7 @@ namespace Defiant.Views
         {
             #region View Components
 
-            Image image = new Image
+            Image image = new ImageCircle
             {
                 HorizontalOptions = LayoutOptions.Start,
                 VerticalOptions = LayoutOptions.Center,

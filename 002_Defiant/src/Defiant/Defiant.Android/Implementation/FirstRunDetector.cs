@@ -3,6 +3,8 @@ using Android.Content;
 using Android.Preferences;
 using Xamarin.Forms;
 
+[assembly: Dependency(typeof(Defiant.Droid.Implementation.FirstRunDetector))]
+
 namespace Defiant.Droid.Implementation
 {
     public class FirstRunDetector : IFirstRunDetector

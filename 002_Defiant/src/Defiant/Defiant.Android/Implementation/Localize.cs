@@ -1,6 +1,8 @@
 using System.Globalization;
 using Defiant.Interface;
 
+[assembly: Xamarin.Forms.Dependency(typeof(Defiant.Droid.Implementation.Localize))]
+
 namespace Defiant.Droid.Implementation
 {
     public class Localize : ILocalize

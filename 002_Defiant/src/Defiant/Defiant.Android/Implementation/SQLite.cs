@@ -3,6 +3,8 @@ using Defiant.Interface;
 using SQLite.Net;
 using SQLite.Net.Platform.XamarinAndroid;
 
+[assembly: Xamarin.Forms.Dependency(typeof(Defiant.Droid.Implementation.SQLite))]
+
 namespace Defiant.Droid.Implementation
 {
     public class SQLite : ISQLite

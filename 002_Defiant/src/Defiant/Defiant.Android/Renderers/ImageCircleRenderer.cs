@@ -10,6 +10,8 @@ using View = Android.Views.View;
 using PaintStyle = Android.Graphics.Paint.Style;
 using LayerType = Android.Views.LayerType;
 
+[assembly: ExportRenderer(typeof(ImageCircle), typeof(ImageCircleRenderer))]
+
 namespace Defiant.Droid.Renderers
 {
     public class ImageCircleRenderer : ImageRenderer

@@ -15,6 +15,8 @@ using TextView = Android.Widget.TextView;
 using LinearLayout = Android.Widget.LinearLayout;
 using RelativeLayout = Android.Widget.RelativeLayout;
 
+[assembly: ExportRenderer(typeof(SegmentedControl), typeof(SegmentedControlRenderer))]
+
 namespace Defiant.Droid.Renderers
 {
     /// <summary>

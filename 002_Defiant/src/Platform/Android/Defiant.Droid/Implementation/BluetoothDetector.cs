@@ -1,6 +1,8 @@
 using Android.Bluetooth;
 using Defiant.Interface;
 
+[assembly: Xamarin.Forms.Dependency(typeof(Defiant.Droid.Implementation.BluetoothDetector))]
+
 namespace Defiant.Droid.Implementation
 {
 	public class BluetoothDetector : IBluetoothDetector

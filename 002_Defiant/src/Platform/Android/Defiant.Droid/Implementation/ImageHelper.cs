@@ -8,6 +8,8 @@ using Defiant;
 using Environment = Android.OS.Environment;
 using File = Java.IO.File;
 
+[assembly: Xamarin.Forms.Dependency(typeof(Defiant.Droid.Implementation.ImageHelper))]
+
 namespace Defiant.Droid.Implementation
 {
 	public class ImageHelper : IImageHelper

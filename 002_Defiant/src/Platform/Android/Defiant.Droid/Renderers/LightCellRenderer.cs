@@ -5,6 +5,8 @@ using Android.Widget;
 using Android.Content;
 using Defiant.Resources;
 
+[assembly: ExportRenderer(typeof(Defiant.Views.LightCell), typeof(Defiant.Droid.Renderers.LightCellRenderer))]
+
 namespace Defiant.Droid.Renderers
 {
 	public class LightCellRenderer : ViewCellRenderer

@@ -13,6 +13,8 @@ using Color = Xamarin.Forms.Color;
 using ListView = Android.Widget.ListView;
 using View = Android.Views.View;
 
+[assembly: ExportRenderer(typeof(Defiant.Views.LightListView), typeof(Defiant.Droid.Renderers.LightListRenderer))]
+
 namespace Defiant.Droid.Renderers
 {
     public partial class LightListRenderer : ListViewRenderer

@@ -3,6 +3,8 @@ using Android.Widget;
 using Xamarin.Forms;
 using AButtonRenderer = Xamarin.Forms.Platform.Android.ButtonRenderer;
 
+[assembly: ExportRenderer(typeof(Xamarin.Forms.Button), typeof(Defiant.Droid.Renderers.ButtonRenderer))]
+
 namespace Defiant.Droid.Renderers
 {
 	public class ButtonRenderer : AButtonRenderer
