@@ -29,6 +29,8 @@ namespace Defiant.Hosting
 
         Host(string settings)
         {
+            // The caller's thread waits while the app runs: keep enough pool threads for the app's timers.
+            ThreadPool.SetMinThreads(16, 16);
             Directory.CreateDirectory(System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal, System.Environment.SpecialFolderOption.DoNotVerify));
             DependencyService.Reset();
             Page.Alerts.Clear();
@@ -242,8 +244,7 @@ namespace Defiant.Hosting
                 lines.AddRange(page.ToolbarItems.Select(x => "[" + x.Text + "]" + (x.Command.CanExecute(null) ? "" : " (disabled)")));
                 foreach (var element in Elements(page))
                     lines.AddRange(Show(element, page));
-                lines.AddRange(Page.Alerts.Select(x => "alert: " + string.Join(" | ", new[] { x.Title, x.Message }.Where(y => y != null))
-                    + " " + string.Concat(x.Choices.Select(y => "[" + y + "]"))));
+                lines.AddRange(Page.Alerts.Select(x => "alert: " + string.Join(" | ", new[] { x.Title, x.Message, string.Concat(x.Choices.Select(y => "[" + y + "]")) }.Where(y => y != null))));
                 lines.AddRange(AlertDialog.Open.Select(x => "dialog: " + x.Title + " " + string.Concat(x.Items.Select((y, i) => "[" + y + (i == x.CheckedItem ? "*" : "") + "]"))));
                 lines.AddRange(Activity.Requests.Select(x => "photo request: " + x.Action + " (answer a picture's path, or cancel)"));
                 lines.AddRange(_loop.TakeNewErrors().Select(x => "error: " + x));
