@@ -38,6 +38,7 @@ namespace Defiant.Hosting
             Activity.Stack.Clear();
             Activity.Requests.Clear();
             Lights.Clear();
+            BluetoothAdapter.Phone.IsEnabled = true;
             foreach (var line in settings.Split('\n').Select(x => x.Trim()).Where(x => x.Length > 0 && !x.StartsWith("#")))
             {
                 var words = line.Split(' ', 5, StringSplitOptions.RemoveEmptyEntries);
@@ -121,8 +122,8 @@ namespace Defiant.Hosting
                     return null;
                 case "slide":
                     var slider = Find<Slider>(target[0]);
-                    if (slider == null)
-                        return "no slider " + target[0];
+                    if (slider == null || !slider.IsEnabled)
+                        return "no enabled slider " + target[0];
                     slider.Value = double.Parse(target[1], CultureInfo.InvariantCulture);
                     return null;
                 case "row":
