@@ -226,7 +226,7 @@ namespace Android.Content.PM
     [Flags]
     public enum ConfigChanges { Orientation = 128, ScreenSize = 1024 }
 
-    public enum ScreenOrientation { Unspecified = -1, Portrait = 1 }
+    public enum ScreenOrientation { Portrait = 1 }
 }
 
 namespace Android.Preferences

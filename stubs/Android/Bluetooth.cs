@@ -12,7 +12,7 @@ namespace Android.Bluetooth
 {
     public enum GattStatus { Success = 0, Failure = 257 }
 
-    public enum ProfileState { Disconnected = 0, Connecting = 1, Connected = 2, Disconnecting = 3 }
+    public enum ProfileState { Disconnected = 0, Connected = 2 }
 
     [Flags]
     public enum GattProperty { Read = 2, Write = 8, Notify = 16 }

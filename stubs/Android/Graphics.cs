@@ -90,7 +90,7 @@ namespace Android.Graphics
         public int Width { get { return Image.Width; } }
         public int Height { get { return Image.Height; } }
 
-        public enum CompressFormat { Jpeg, Png }
+        public enum CompressFormat { Jpeg }
 
         public static Bitmap CreateBitmap(Bitmap source, int x, int y, int width, int height, Matrix m, bool filter)
         {
@@ -99,10 +99,7 @@ namespace Android.Graphics
 
         public bool Compress(CompressFormat format, int quality, Stream stream)
         {
-            if (format == CompressFormat.Jpeg)
-                Image.SaveAsJpeg(stream, new JpegEncoder { Quality = quality });
-            else
-                Image.SaveAsPng(stream);
+            Image.SaveAsJpeg(stream, new JpegEncoder { Quality = quality });
             return true;
         }
 
@@ -151,7 +148,7 @@ namespace Android.Graphics.Drawables
 
 namespace Android.Media
 {
-    public enum Orientation { Undefined = 0, Normal = 1, Rotate180 = 3, Rotate90 = 6, Rotate270 = 8 }
+    public enum Orientation { Normal = 1, Rotate180 = 3, Rotate90 = 6, Rotate270 = 8 }
 
     public class ExifInterface : Java.Lang.Object
     {

@@ -8,14 +8,14 @@ using Android.Graphics;
 
 namespace Android.Views
 {
-    public enum ViewStates { Visible = 0, Invisible = 4, Gone = 8 }
+    public enum ViewStates { Visible = 0, Invisible = 4 }
 
-    public enum LayerType { None = 0, Software = 1, Hardware = 2 }
+    public enum LayerType { Software = 1 }
 
     [Flags]
     public enum GravityFlags { Left = 3, Right = 5 }
 
-    public enum MotionEventActions { Down = 0, Up = 1, Move = 2, Cancel = 3 }
+    public enum MotionEventActions { Down = 0, Up = 1, Cancel = 3 }
 
     public sealed class MotionEvent : Java.Lang.Object
     {
@@ -58,14 +58,12 @@ namespace Android.Views
         public ViewGroup Parent { get; internal set; }
         public int Width { get; }
         public int Height { get; }
-        public float X { get; private set; }
 
         public event EventHandler Click;
         public event EventHandler<TouchEventArgs> Touch;
 
         public void SetX(float x)
         {
-            X = x;
         }
 
         public void SetBackgroundColor(Color color)
@@ -181,12 +179,7 @@ namespace Android.Views
 
             public LayoutParams(int width, int height)
             {
-                Width = width;
-                Height = height;
             }
-
-            public int Width { get; }
-            public int Height { get; }
         }
     }
 }
@@ -250,10 +243,7 @@ namespace Android.Widget
         {
             public LayoutParams(int width, int height, GravityFlags gravity) : base(width, height)
             {
-                Gravity = gravity;
             }
-
-            public GravityFlags Gravity { get; }
         }
     }
 

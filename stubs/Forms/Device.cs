@@ -145,43 +145,25 @@ namespace Xamarin.Forms
         }
     }
 
+    // Nothing is laid out: the options are only set.
     public struct LayoutOptions
     {
-        LayoutOptions(string alignment, bool expands)
-        {
-            Alignment = alignment;
-            Expands = expands;
-        }
-
-        public string Alignment { get; }
-        public bool Expands { get; }
-
-        public static readonly LayoutOptions Start = new LayoutOptions("Start", false);
-        public static readonly LayoutOptions Center = new LayoutOptions("Center", false);
-        public static readonly LayoutOptions End = new LayoutOptions("End", false);
-        public static readonly LayoutOptions Fill = new LayoutOptions("Fill", false);
-        public static readonly LayoutOptions CenterAndExpand = new LayoutOptions("Center", true);
-        public static readonly LayoutOptions FillAndExpand = new LayoutOptions("Fill", true);
+        public static readonly LayoutOptions Start;
+        public static readonly LayoutOptions Center;
+        public static readonly LayoutOptions End;
+        public static readonly LayoutOptions Fill;
+        public static readonly LayoutOptions CenterAndExpand;
+        public static readonly LayoutOptions FillAndExpand;
     }
 
     public struct Thickness
     {
-        public Thickness(double uniformSize) : this(uniformSize, uniformSize, uniformSize, uniformSize)
+        public Thickness(double uniformSize)
         {
+            UniformSize = uniformSize;
         }
 
-        public Thickness(double left, double top, double right, double bottom)
-        {
-            Left = left;
-            Top = top;
-            Right = right;
-            Bottom = bottom;
-        }
-
-        public double Left { get; }
-        public double Top { get; }
-        public double Right { get; }
-        public double Bottom { get; }
+        public double UniformSize { get; }
 
         public static implicit operator Thickness(double uniformSize)
         {
@@ -191,7 +173,7 @@ namespace Xamarin.Forms
 
     public enum StackOrientation { Vertical, Horizontal }
 
-    public enum Aspect { AspectFit, AspectFill, Fill }
+    public enum Aspect { AspectFit }
 
     [AttributeUsage(AttributeTargets.Class)]
     public sealed class ContentPropertyAttribute : Attribute

@@ -100,10 +100,7 @@ namespace Xamarin.Forms.Xaml
             if (type == typeof(LayoutOptions))
                 return typeof(LayoutOptions).GetField(text).GetValue(null);
             if (type == typeof(Thickness))
-            {
-                var sizes = text.Split(',').Select(x => double.Parse(x, CultureInfo.InvariantCulture)).ToArray();
-                return sizes.Length == 1 ? new Thickness(sizes[0]) : new Thickness(sizes[0], sizes[1], sizes[2], sizes[3]);
-            }
+                return new Thickness(double.Parse(text, CultureInfo.InvariantCulture));
             return Convert.ChangeType(text, type, CultureInfo.InvariantCulture);
         }
 

@@ -304,7 +304,7 @@ namespace Defiant.Hosting
     // Android's main looper: one thread runs the posted work in order.
     sealed class MainLoop : SynchronizationContext
     {
-        const int QuietMilliseconds = 500;
+        const int QuietMilliseconds = 700;
         readonly BlockingCollection<Action> _work = new BlockingCollection<Action>();
         readonly Thread _thread;
         readonly List<Exception> _errors = new List<Exception>();

@@ -222,18 +222,19 @@ namespace Defiant.Tests
         }
 
         [Fact]
-        public void J16_BluetoothHelperWritesItsToggleBytes_AndFailsWithoutAConnection()
+        public async Task J16_BluetoothHelperWritesItsToggleBytes_AndFailsWithoutAConnection()
         {
             Start(Garage);
             Do("tap BeginButton", "tap Scan");
             var light = Host.OnMain(() => ((ScanPage)Host.Page).AllLights[0]);
-            Assert.True(Host.OnMain(() => light.Connect()).Result);
+            Assert.True(await Host.OnMain(() => light.Connect()));
             var device = light.BluetoothDevice;
-            var command = Host.OnMain(() => device.GetServiceAsync(Constants.Services.LightCommand).Result.GetCharacteristicAsync(Constants.Characteristics.Command)).Result;
-            Assert.True(Host.OnMain(() => new BluetoothHelper().ToggleLight(device, command)).Result);
+            var service = await device.GetServiceAsync(Constants.Services.LightCommand);
+            var command = await service.GetCharacteristicAsync(Constants.Characteristics.Command);
+            Assert.True(await Host.OnMain(() => new BluetoothHelper().ToggleLight(device, command)));
             Assert.Equal(new byte[] { 0x30, 0, 0x36, 0, 0x30, 0, 0x31, 0 }, command.Value);
-            Host.OnMain(() => light.Disconnect()).Wait();
-            Assert.False(Host.OnMain(() => new BluetoothHelper().ToggleLight(device, command)).Result);
+            await Host.OnMain(() => light.Disconnect());
+            Assert.False(await Host.OnMain(() => new BluetoothHelper().ToggleLight(device, command)));
         }
     }
 }

@@ -127,25 +127,25 @@ namespace Defiant.Tests
     public class LightRules : AppTest
     {
         [Fact]
-        public void TheLightReadsTheDispatchersFramesAndItsAnswersReachTheViewModel()
+        public async Task TheLightReadsTheDispatchersFramesAndItsAnswersReachTheViewModel()
         {
             Start(Porch);
             Do("tap BeginButton", "tap Scan");
             var light = Host.OnMain(() => ((ScanPage)Host.Page).AllLights[0]);
-            Assert.False(Run(() => light.CheckLightConfiguredAsync()));
-            Assert.True(Run(() => light.CheckPasswordAsync("0000")));
-            Run(() => light.SetPassword("abcdefgh"));
-            Run(() => light.SetName("Backyard Flood Light"));
-            Run(() => light.SetValue(Constants.DataTypes.DualBriteTime, 2));
+            Assert.False(await Host.OnMain(() => light.CheckLightConfiguredAsync()));
+            Assert.True(await Host.OnMain(() => light.CheckPasswordAsync("0000")));
+            await Host.OnMain(() => light.SetPassword("abcdefgh"));
+            await Host.OnMain(() => light.SetName("Backyard Flood Light"));
+            await Host.OnMain(() => light.SetValue(Constants.DataTypes.DualBriteTime, 2));
             Assert.Equal("abcdef", Light(Porch).Password);
             Assert.Equal("Backyard Flood Lig", Light(Porch).Name);
-            Assert.False(Run(() => light.CheckPasswordAsync("abcdeX")));
-            Assert.True(Run(() => light.CheckLightConfiguredAsync()));
+            Assert.False(await Host.OnMain(() => light.CheckPasswordAsync("abcdeX")));
+            Assert.True(await Host.OnMain(() => light.CheckLightConfiguredAsync()));
 
             var settings = new TaskCompletionSource<SettingsDetectedEventArgs>();
             light.SettingsDetected += (sender, args) => settings.TrySetResult(args);
-            Run(() => light.ReadStatus());
-            var status = settings.Task.Result;
+            await Host.OnMain(() => light.ReadStatus());
+            var status = await settings.Task;
             Assert.Equal(new[] { 2, 1, 49, 19, 2 }, new[] { status.Sensitivity, status.OnTime, status.FullOnLevel, status.DualLevel, status.DualBriteTime });
         }
 
@@ -168,16 +168,6 @@ namespace Defiant.Tests
                 Assert.Equal(0, db.DeleteDevice(device.Guid));
                 return 0;
             });
-        }
-
-        T Run<T>(Func<Task<T>> command)
-        {
-            return Host.OnMain(command).Result;
-        }
-
-        void Run(Func<Task> command)
-        {
-            Host.OnMain(command).Wait();
         }
     }
 }

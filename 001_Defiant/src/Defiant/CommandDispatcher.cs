@@ -31,7 +31,6 @@ namespace Defiant
 
 		public LightListener Listener { get; private set; }
 
-		// Connects the adapter to the light; throws when the light can't be reached.
 		public async Task Connect ()
 		{
 			var adapter = App.GetAdapter ();
@@ -55,7 +54,6 @@ namespace Defiant
 			}
 		}
 
-		// Listens to the light's answers.
 		public async Task Subscribe ()
 		{
 			var service = await _device.GetServiceAsync (Constants.Services.LightCommand);

@@ -21,7 +21,6 @@ namespace Defiant.Droid.Implementation.Media
 			return PickPhotoAsync (Intent.ActionPick);
 		}
 
-		// MediaPickerActivity asks Android for the picture and hands back what comes of it.
 		Task<MediaFile> PickPhotoAsync (string action)
 		{
 			var id = ++_requestId;

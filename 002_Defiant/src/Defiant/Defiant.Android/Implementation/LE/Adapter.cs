@@ -7,7 +7,6 @@ using Xamarin.Forms;
 
 namespace Defiant.Droid.Implementation.LE
 {
-    // The app's IAdapter on Android's Bluetooth LE: scans for the lights and connects to them over GATT.
     public class Adapter : Java.Lang.Object, IAdapter, BluetoothAdapter.ILeScanCallback
     {
         static readonly TimeSpan ScanTime = TimeSpan.FromSeconds(10);

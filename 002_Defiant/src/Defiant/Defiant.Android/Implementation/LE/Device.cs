@@ -6,7 +6,6 @@ using Robotics.Mobile.Core.Bluetooth.LE;
 
 namespace Defiant.Droid.Implementation.LE
 {
-    // A light found by the Adapter; its services and characteristics work over its GATT connection.
     public class Device : IDevice
     {
         public Device(BluetoothDevice nativeDevice)
