@@ -195,6 +195,11 @@ namespace Xamarin.Forms
             get { return Array.Empty<Element>(); }
         }
 
+        internal static IEnumerable<Element> Single(Element child)
+        {
+            return child == null ? Array.Empty<Element>() : new[] { child };
+        }
+
         internal void Adopt(Element child)
         {
             if (child == null)

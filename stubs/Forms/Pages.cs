@@ -88,7 +88,7 @@ namespace Xamarin.Forms
 
         internal override IEnumerable<Element> LogicalChildren
         {
-            get { return new Element[] { _content }.Where(x => x != null); }
+            get { return Single(_content); }
         }
     }
 

@@ -80,7 +80,7 @@ namespace Xamarin.Forms
 
         internal override IEnumerable<Element> LogicalChildren
         {
-            get { return new Element[] { _content }.Where(x => x != null); }
+            get { return Single(_content); }
         }
     }
 
@@ -228,7 +228,7 @@ namespace Xamarin.Forms
 
         internal override IEnumerable<Element> LogicalChildren
         {
-            get { return new Element[] { _view }.Where(x => x != null); }
+            get { return Single(_view); }
         }
     }
 
