@@ -1,4 +1,4 @@
-// Stand-in for Android.Bluetooth over simulated lights (../shared/DESIGN.md): the phone's adapter, LE scan and GATT.
+// Stand-in for Android.Bluetooth over simulated lights: the phone's adapter, LE scan and GATT.
 // There is no radio; callbacks come back on the thread that made the call (the main thread), as posted work.
 using System;
 using System.Collections.Generic;

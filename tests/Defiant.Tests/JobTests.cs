@@ -9,20 +9,25 @@ using Xunit;
 
 namespace Defiant.Tests
 {
-    // One test a job of ../shared/DESIGN.md, each from the host's start.
+    // One test a job, each from the host's start.
     public class JobTests : AppTest
     {
         [Fact]
         public void J1_StartShowsThePromptThenScanPage_OrMyLightsWhenLightsAreSaved()
         {
-            Assert.Contains("[BeginButton]", Start(Garage));
-            var screen = Do("tap BeginButton");
+            var screen = Start(Garage);
+            Assert.Contains("Please Turn on Bluetooth", screen);
+            Assert.Contains("To begin the setup process", screen);
+            Assert.Contains("Please make sure Bluetooth is turned ON", screen);
+            Assert.Contains("[Begin]", screen);
+            screen = Do("tap Begin");
             Assert.Contains("== ScanPage ==", screen);
             Assert.Contains("row 1: Please connect to at least one Light, gray", screen);
             Assert.Contains("[Scan]", screen);
 
             screen = StartWithSaved(new[] { Garage }, Garage);
             Assert.Contains("== ScanPage ==", screen);
+            Assert.Contains("Manual Override", screen);
             Assert.Contains("row 1: Garage, on, green", screen);
         }
 
