@@ -101,13 +101,17 @@ namespace Defiant.Tests
         }
 
         [Fact]
-        public void J7_TheRowSwitchTurnsASavedLightOff()
+        public void J7_TheRowSwitchTurnsASavedLightOff_AndFlipsBackWhenTheLightCannotBeReached()
         {
             StartWithSaved(new[] { Garage }, Garage);
             var screen = Do("toggle 1");
             Assert.Contains("row 1: Garage, off, green", screen);
             Assert.DoesNotContain("busy", screen);
             Assert.False(Light(Garage).IsOn);
+
+            Light(Garage).IsNearby = false;
+            Do("toggle 1", "wait 47");
+            Assert.False(Host.OnMain(() => ((ScanPage)Host.Page).AllLights[0].On));
         }
 
         [Fact]
@@ -227,9 +231,9 @@ namespace Defiant.Tests
         }
 
         [Fact]
-        public async Task J16_BluetoothHelperWritesItsToggleBytes_AndFailsWithoutAConnection()
+        public async Task J16_BluetoothHelperTogglesTheLightOnThenOff_AndFailsWithoutAConnection()
         {
-            Start(Garage);
+            Start(Shed);
             Do("tap BeginButton", "tap Scan");
             var light = Host.OnMain(() => ((ScanPage)Host.Page).AllLights[0]);
             Assert.True(await Host.OnMain(() => light.Connect()));
@@ -237,7 +241,9 @@ namespace Defiant.Tests
             var service = await device.GetServiceAsync(Constants.Services.LightCommand);
             var command = await service.GetCharacteristicAsync(Constants.Characteristics.Command);
             Assert.True(await Host.OnMain(() => new BluetoothHelper().ToggleLight(device, command)));
-            Assert.Equal(new byte[] { 0x30, 0, 0x36, 0, 0x30, 0, 0x31, 0 }, command.Value);
+            Assert.True(Light(Shed).IsOn);
+            Assert.True(await Host.OnMain(() => new BluetoothHelper().ToggleLight(device, command)));
+            Assert.False(Light(Shed).IsOn);
             await Host.OnMain(() => light.Disconnect());
             Assert.False(await Host.OnMain(() => new BluetoothHelper().ToggleLight(device, command)));
         }

@@ -66,6 +66,7 @@ namespace Defiant
 
 					return true;
 				} catch (Exception) {
+					characteristic.ValueUpdated -= CharacteristicValueUpdated;
 					return false;
 				}
 			}

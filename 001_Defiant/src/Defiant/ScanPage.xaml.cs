@@ -120,6 +120,7 @@ namespace Defiant
             firstAppearance = false;
             this.OnPropertyChanged("Image");
 
+            App.Current.DidSleep -= AppDidSleep;
             App.Current.DidSleep += AppDidSleep;
     	}
 

@@ -145,6 +145,7 @@ namespace Defiant
 
 		protected override void OnDisappearing()
 		{
+			_viewModel.SettingsDetected -= SettingsDetected;
 			if (!_hasSaved)
 			{
 				_viewModel.Discard();

@@ -26,7 +26,7 @@ namespace Defiant
 
         public async void SaveClicked(object sender, EventArgs args)
         {
-            if (NameEntry.Text == null || NameEntry.Text.Length > 18)
+            if (string.IsNullOrEmpty(NameEntry.Text) || NameEntry.Text.Length > 18)
             {
                 DisplayAlert(DefiantResources.InvalidNameLengthTitle, DefiantResources.InvalidNameLengthMessage, DefiantResources.OK);
                 return;

@@ -1,6 +1,7 @@
 using Defiant.Resources;
 using Robotics.Mobile.Core.Bluetooth.LE;
 using System;
+using System.Linq;
 using System.Threading.Tasks;
 
 namespace Defiant
@@ -35,9 +36,8 @@ namespace Defiant
             try
             {
                 var getChar = await iChar.ReadAsync();
-                byte[] toggleValue = (getChar.Value == Constants.Commands.LightOn) ? Constants.Commands.LightOff : Constants.Commands.LightOn;
-                byte[] toggleCommand = GetBytes("0601");
-                iChar.Write(toggleCommand);
+                byte[] toggleValue = getChar.Value.SequenceEqual(Constants.Commands.LightOn) ? Constants.Commands.LightOff : Constants.Commands.LightOn;
+                iChar.Write(toggleValue);
                 return true;
             }
             catch

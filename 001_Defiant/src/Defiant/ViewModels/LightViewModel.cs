@@ -178,6 +178,10 @@ namespace Defiant.ViewModels
             if (!IsToggling)
                 return false;
 
+            if (_lightListener != null)
+                _lightListener.Dispose();
+            _adapter.DeviceDisconnected -= DeviceDisconnected;
+            _adapter.DisconnectDevice(_connectedDevice);
             this._connectedDevice = null;
             this._commandDispatcher = null;
             this._lightListener = null;
@@ -263,8 +267,8 @@ namespace Defiant.ViewModels
 
             App.ShouldHoldConnection = false;
 
-            // If this isn't a saved device, let's not continue.
-            if (_savedDevice == null || !await Connect())
+            // If this isn't a saved device, or it can't be reached, let's not continue.
+            if (_savedDevice == null || !await Connect().ContinueWith(t => t.Status == TaskStatus.RanToCompletion && t.Result))
             {
                 _on = !on;
                 OnPropertyChanged("On");
@@ -294,6 +298,8 @@ namespace Defiant.ViewModels
                 return false;
             }
             var tcs = new TaskCompletionSource<bool>();
+            // The toggle can end without an answer (it timed out): keep the switch as it is
+            cancellationTokenSource.Token.Register(() => tcs.TrySetResult(_on));
             // Handles an edge case with suspended Android apps having _lightListener == null
             EventHandler<LightToggledEventArgs> h = null;
             h = async (sender, e) => 

@@ -59,7 +59,7 @@ namespace Defiant.Views
 			{
 				_text = value;
 				if (PropertyChanged != null) {
-					PropertyChanged (this, new PropertyChangedEventArgs ("Label"));
+					PropertyChanged (this, new PropertyChangedEventArgs ("Text"));
 				}
 			}
 		}
