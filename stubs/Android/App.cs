@@ -1,5 +1,6 @@
 // Stand-in for Xamarin.Android: activities (started as Android would, one after another, on the main thread),
-// intents, preferences kept in a file, the OS folders under HOME, and the Java types 002 calls.
+// intents, the phone's camera and gallery, content URIs, preferences kept in a file, the OS folders under HOME,
+// and the Java types 002 calls.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -73,7 +74,7 @@ namespace Android.App
         {
             if (intent.Component == null)
             {
-                Requests.Add(new Request(intent.Action, caller, requestCode));
+                Requests.Add(new Request(intent, caller, requestCode));
                 return;
             }
             var activity = (Activity)Activator.CreateInstance(intent.Component);
@@ -104,23 +105,34 @@ namespace Android.App
 
         internal sealed class Request
         {
+            readonly Intent _intent;
             readonly Activity _caller;
             readonly int _requestCode;
 
-            public Request(string action, Activity caller, int requestCode)
+            public Request(Intent intent, Activity caller, int requestCode)
             {
-                Action = action;
+                _intent = intent;
                 _caller = caller;
                 _requestCode = requestCode;
             }
 
-            public string Action { get; }
+            public string Action
+            {
+                get { return _intent.Action; }
+            }
 
-            // The person hands back a picture file, or nothing to cancel.
+            // The person hands back a picture file, or nothing to cancel. The camera writes the photo where the
+            // intent's output extra says and hands back no data (without one, no URI); the gallery hands back
+            // a content URI.
             public void Answer(string path)
             {
                 Requests.Remove(this);
-                var data = path == null ? null : new Intent { Data = Net.Uri.FromFile(new Java.IO.File(path)) };
+                Intent data = null;
+                var output = _intent.Extra(Provider.MediaStore.ExtraOutput) as Net.Uri;
+                if (path != null && output != null)
+                    File.Copy(path, output.Path, true);
+                else if (path != null)
+                    data = new Intent { Data = Action == Intent.ActionPick ? Net.Uri.Content(path) : null };
                 _caller?.OnActivityResult(_requestCode, path == null ? Result.Canceled : Result.Ok, data);
             }
         }
@@ -134,6 +146,17 @@ namespace Android.Content
         public Context ApplicationContext
         {
             get { return this; }
+        }
+
+        public ContentResolver ContentResolver
+        {
+            get { return new ContentResolver(); }
+        }
+
+        // The app's cache folder on the phone's storage (HOME here).
+        public Java.IO.File ExternalCacheDir
+        {
+            get { return new Java.IO.File(Directory.CreateDirectory(Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.UserProfile), "Android", "data", "defiant.droid", "cache")).FullName); }
         }
 
         public void StartActivity(Type type)
@@ -187,6 +210,17 @@ namespace Android.Content
             return this;
         }
 
+        public Intent PutExtra(string name, Net.Uri value)
+        {
+            _extras[name] = value;
+            return this;
+        }
+
+        internal object Extra(string name)
+        {
+            return _extras.TryGetValue(name, out var value) ? value : null;
+        }
+
         public int GetIntExtra(string name, int defaultValue)
         {
             return _extras.TryGetValue(name, out var value) ? (int)value : defaultValue;
@@ -195,6 +229,15 @@ namespace Android.Content
         public string GetStringExtra(string name)
         {
             return _extras.TryGetValue(name, out var value) ? (string)value : null;
+        }
+    }
+
+    // Opens what a content URI stands for.
+    public sealed class ContentResolver
+    {
+        public Stream OpenInputStream(Net.Uri uri)
+        {
+            return File.OpenRead(uri.File);
         }
     }
 
@@ -281,23 +324,34 @@ namespace Android.Provider
     public static class MediaStore
     {
         public const string ActionImageCapture = "android.media.action.IMAGE_CAPTURE";
+        public const string ExtraOutput = "output";
     }
 }
 
 namespace Android.Net
 {
+    // A file URI, or a content URI as the gallery hands back: its path is no file path, ContentResolver opens it.
     public class Uri
     {
-        Uri(string path)
+        static int _lastContentId;
+
+        Uri(string path, string file)
         {
             Path = path;
+            File = file;
         }
 
         public string Path { get; }
+        internal string File { get; }
 
         public static Uri FromFile(Java.IO.File file)
         {
-            return new Uri(file.Path);
+            return new Uri(file.Path, file.Path);
+        }
+
+        internal static Uri Content(string file)
+        {
+            return new Uri("/external/images/media/" + Interlocked.Increment(ref _lastContentId), file);
         }
     }
 }

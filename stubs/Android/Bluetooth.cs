@@ -115,12 +115,14 @@ namespace Android.Bluetooth
 
     public sealed class BluetoothGattCharacteristic : Java.Lang.Object
     {
+        readonly BluetoothGattDescriptor[] _descriptors;
         byte[] _value = new byte[0];
 
-        internal BluetoothGattCharacteristic(UUID uuid, GattProperty properties)
+        internal BluetoothGattCharacteristic(UUID uuid, GattProperty properties, params BluetoothGattDescriptor[] descriptors)
         {
             Uuid = uuid;
             Properties = properties;
+            _descriptors = descriptors;
         }
 
         public UUID Uuid { get; }
@@ -137,9 +139,34 @@ namespace Android.Bluetooth
             _value = value;
             return true;
         }
+
+        public BluetoothGattDescriptor GetDescriptor(UUID uuid)
+        {
+            return _descriptors.FirstOrDefault(x => x.Uuid.Equals(uuid));
+        }
     }
 
-    // A connection to one light: its service ffb0 takes commands on ffb1 and answers on ffb2.
+    public sealed class BluetoothGattDescriptor : Java.Lang.Object
+    {
+        public static readonly byte[] EnableNotificationValue = { 1, 0 };
+
+        internal BluetoothGattDescriptor(UUID uuid)
+        {
+            Uuid = uuid;
+        }
+
+        public UUID Uuid { get; }
+        internal byte[] Value { get; private set; } = new byte[0];
+
+        public bool SetValue(byte[] value)
+        {
+            Value = value;
+            return true;
+        }
+    }
+
+    // A connection to one light: its service ffb0 takes commands on ffb1 and answers on ffb2, once the phone has
+    // written 01 00 to ffb2's client configuration descriptor (2902) and enabled the notification on its side.
     public sealed class BluetoothGatt : Java.Lang.Object
     {
         readonly SimulatedLight _light;
@@ -147,14 +174,17 @@ namespace Android.Bluetooth
         readonly SynchronizationContext _context = SynchronizationContext.Current;
         readonly BluetoothGattService _service;
         readonly BluetoothGattCharacteristic _answers;
+        readonly BluetoothGattDescriptor _answersConfiguration;
         bool _connected;
         bool _closed;
+        bool _lightNotifies;
 
         internal BluetoothGatt(SimulatedLight light, BluetoothGattCallback callback)
         {
             _light = light;
             _callback = callback;
-            _answers = new BluetoothGattCharacteristic(UUID.FromString("0000ffb2-0000-1000-8000-00805f9b34fb"), GattProperty.Read | GattProperty.Notify);
+            _answersConfiguration = new BluetoothGattDescriptor(UUID.FromString("00002902-0000-1000-8000-00805f9b34fb"));
+            _answers = new BluetoothGattCharacteristic(UUID.FromString("0000ffb2-0000-1000-8000-00805f9b34fb"), GattProperty.Read | GattProperty.Notify, _answersConfiguration);
             _service = new BluetoothGattService(UUID.FromString("0000ffb0-0000-1000-8000-00805f9b34fb"),
                 new BluetoothGattCharacteristic(UUID.FromString("0000ffb1-0000-1000-8000-00805f9b34fb"), GattProperty.Read | GattProperty.Write), _answers);
             _connected = BluetoothAdapter.Phone.IsEnabled && light.IsNearby;
@@ -195,6 +225,13 @@ namespace Android.Bluetooth
             return _connected;
         }
 
+        public bool WriteDescriptor(BluetoothGattDescriptor descriptor)
+        {
+            if (_connected && descriptor == _answersConfiguration)
+                _lightNotifies = descriptor.Value.SequenceEqual(BluetoothGattDescriptor.EnableNotificationValue);
+            return _connected;
+        }
+
         public void Disconnect()
         {
             if (_connected)
@@ -210,7 +247,7 @@ namespace Android.Bluetooth
         {
             var body = new[] { group, code }.Concat(data).ToArray();
             var frame = new byte[] { 0xfe }.Concat(body).Concat(new[] { (byte)(body.Sum(x => x) % 256), (byte)0xfb }).ToArray();
-            if (_answers.Notifying)
+            if (_answers.Notifying && _lightNotifies)
                 Post(() =>
                 {
                     _answers.SetValue(frame);

@@ -74,6 +74,7 @@ namespace Defiant.Droid.Renderers
 
             _textView = new TextView(Context)
             {
+                Text = e.NewElement.SelectedText,
                 LayoutParameters = new ViewGroup.LayoutParams(-2, -2)
             };
 

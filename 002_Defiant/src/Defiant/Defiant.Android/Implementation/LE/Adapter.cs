@@ -11,6 +11,7 @@ namespace Defiant.Droid.Implementation.LE
     {
         static readonly TimeSpan ScanTime = TimeSpan.FromSeconds(10);
         readonly BluetoothAdapter _adapter = BluetoothAdapter.DefaultAdapter;
+        int _scan;
 
         public event EventHandler<DeviceDiscoveredEventArgs> DeviceDiscovered = delegate { };
         public event EventHandler<DeviceConnectionEventArgs> DeviceConnected = delegate { };
@@ -21,10 +22,11 @@ namespace Defiant.Droid.Implementation.LE
 
         public async void StartScanningForDevices(Guid serviceUuid)
         {
+            var scan = ++_scan;
             IsScanning = true;
             _adapter.StartLeScan(new[] { UUID.FromString(serviceUuid.ToString()) }, this);
             await Task.Delay(ScanTime);
-            if (!IsScanning)
+            if (!IsScanning || scan != _scan)
                 return;
             StopScanningForDevices();
             ScanTimeoutElapsed(this, EventArgs.Empty);
@@ -95,6 +97,11 @@ namespace Defiant.Droid.Implementation.LE
 
             public override void OnServicesDiscovered(BluetoothGatt gatt, GattStatus status)
             {
+                if (status != GattStatus.Success)
+                {
+                    gatt.Disconnect();
+                    return;
+                }
                 _adapter.DeviceConnected(_adapter, new DeviceConnectionEventArgs { Device = _device });
             }
 

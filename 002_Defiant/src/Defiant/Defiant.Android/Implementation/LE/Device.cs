@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Threading.Tasks;
 using Android.Bluetooth;
 using Java.Util;
@@ -63,6 +64,7 @@ namespace Defiant.Droid.Implementation.LE
 
     public class Characteristic : ICharacteristic
     {
+        static readonly UUID ClientConfiguration = UUID.FromString("00002902-0000-1000-8000-00805f9b34fb");
         readonly Device _device;
         readonly BluetoothGattCharacteristic _nativeCharacteristic;
 
@@ -93,6 +95,10 @@ namespace Defiant.Droid.Implementation.LE
         public void StartUpdates()
         {
             _device.Gatt.SetCharacteristicNotification(_nativeCharacteristic, true);
+            // The peripheral notifies only once its client configuration descriptor says so
+            var descriptor = _nativeCharacteristic.GetDescriptor(ClientConfiguration);
+            descriptor.SetValue(BluetoothGattDescriptor.EnableNotificationValue.ToArray());
+            _device.Gatt.WriteDescriptor(descriptor);
             _device.ValueUpdated += Updated;
         }
 

@@ -151,7 +151,8 @@ namespace Defiant.Droid.Renderers
             var cell = _baseAdapter.GetView(position, convertView, parent);
             cell.SetBackgroundColor(Color.White.ToAndroid());
 
-            _cells.Add(cell);
+            if (!_cells.Contains(cell))
+                _cells.Add(cell);
 
             var swipeDetector = new SwipeDetector();
             swipeDetector.SwipeLeft += (sender, e) =>
@@ -178,8 +179,8 @@ namespace Defiant.Droid.Renderers
 
         void ShowContextOptions(int position, View cell)
         {
-            var isSaved = GetViewModel(position).IsSaved;
-            if (!isSaved)
+            var viewModel = GetViewModel(position);
+            if (viewModel == null || !viewModel.IsSaved)
                 return;
 
             var deleteButton = cell.FindViewWithTag(LightCellRenderer.DeleteButtonTag);
