@@ -12,8 +12,15 @@ namespace Xamarin.Forms
 
     public static class Device
     {
-        // The main thread's loop, set by the platform's Forms.Init.
-        internal static SynchronizationContext MainThread;
+        // The main thread's loop, set by the platform's Forms.Init. It flows with the work the app starts (its tasks
+        // and timers), as a process would: an app's late timer posts to its own main thread, not to a later app's.
+        static readonly AsyncLocal<SynchronizationContext> _mainThread = new AsyncLocal<SynchronizationContext>();
+
+        internal static SynchronizationContext MainThread
+        {
+            get { return _mainThread.Value; }
+            set { _mainThread.Value = value; }
+        }
 
         public static TargetPlatform OS { get; internal set; }
 
