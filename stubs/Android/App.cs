@@ -333,8 +333,6 @@ namespace Android.Net
     // A file URI, or a content URI as the gallery hands back: its path is no file path, ContentResolver opens it.
     public class Uri
     {
-        static int _lastContentId;
-
         Uri(string path, string file)
         {
             Path = path;
@@ -351,7 +349,7 @@ namespace Android.Net
 
         internal static Uri Content(string file)
         {
-            return new Uri("/external/images/media/" + Interlocked.Increment(ref _lastContentId), file);
+            return new Uri("/external/images/media", file);
         }
     }
 }

@@ -39,7 +39,7 @@ namespace Defiant.Droid.Implementation.Media
 			base.OnActivityResult (requestCode, resultCode, data);
 
 			var picked = Intent.GetStringExtra ("action") == Intent.ActionPick;
-			var args = resultCode == Result.Canceled || picked && (data == null || data.Data == null)
+			var args = resultCode == Result.Canceled || picked && data?.Data == null
 				? new MediaPickedEventArgs (requestCode, true)
 				: new MediaPickedEventArgs (requestCode, false, new MediaFile (picked ? Copy (data.Data) : PicturePath));
 			Finish ();
