@@ -14,8 +14,8 @@ namespace Defiant
     {
       DidSleep += delegate { };
 
-      var DeviceDatabase = new DeviceDatabase();
-      if (DeviceDatabase.GetDevices().Any())
+      var deviceDatabase = new DeviceDatabase();
+      if (deviceDatabase.GetDevices().Any())
       {
         // The root page of your application
         MainPage =

@@ -22,9 +22,9 @@ namespace Defiant
 
         public async void RestoreClicked(object sender, EventArgs e)
         {
-            Xamarin.Forms.Device.BeginInvokeOnMainThread(LightOn);
+            Xamarin.Forms.Device.BeginInvokeOnMainThread(ActivityIndicatorOn);
             await _viewModel.RestoreAsync();
-            Xamarin.Forms.Device.BeginInvokeOnMainThread(LightOff);
+            Xamarin.Forms.Device.BeginInvokeOnMainThread(ActivityIndicatorOff);
         }
 
         public void CancelClicked(object sender, EventArgs e)
@@ -41,12 +41,12 @@ namespace Defiant
             _viewModel.RestartTimer();
         }
 
-        private void LightOn()
+        private void ActivityIndicatorOn()
         {
             BusyIndicatorContainer.IsVisible = true;
         }
 
-        private void LightOff()
+        private void ActivityIndicatorOff()
         {
             BusyIndicatorContainer.IsVisible = false;
             Navigation.PopToRootAsync();

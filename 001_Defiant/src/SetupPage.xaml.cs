@@ -67,7 +67,7 @@ namespace Defiant
             }
 
 
-            Xamarin.Forms.Device.BeginInvokeOnMainThread(LightOn);
+            Xamarin.Forms.Device.BeginInvokeOnMainThread(ActivityIndicatorOn);
 
             await _viewModel.SetPassword(PasswordEntry.Text);
             _viewModel.IsConfigured = true;
@@ -86,7 +86,7 @@ namespace Defiant
 
             _viewModel.SavedDevice = save;
 
-            Xamarin.Forms.Device.BeginInvokeOnMainThread(LightOff);
+            Xamarin.Forms.Device.BeginInvokeOnMainThread(ActivityIndicatorOff);
         }
 
         public void CancelClicked(object sender, EventArgs e)
@@ -103,12 +103,12 @@ namespace Defiant
             _viewModel.RestartTimer();
         }
 
-        private void LightOn()
+        private void ActivityIndicatorOn()
         {
             BusyIndicatorContainer.IsVisible = true;
         }
 
-        private void LightOff()
+        private void ActivityIndicatorOff()
         {
             BusyIndicatorContainer.IsVisible = false;
             Navigation.PopToRootAsync();

@@ -13,8 +13,8 @@ namespace Defiant.Droid.Renderers
 		{
 			if (e.PropertyName == VisualElement.IsVisibleProperty.PropertyName)
 			{
-				var attributedText = sender as Xamarin.Forms.Button;
-				if (attributedText != null && attributedText.IsVisible == true)
+				var button = sender as Xamarin.Forms.Button;
+				if (button != null && button.IsVisible == true)
 				{
 					Control.Text = Control.Text;
 				}

@@ -29,11 +29,11 @@ namespace Defiant.Droid.Renderers
 			deleteButton.SetTextColor(Color.White.ToAndroid());
 			deleteButton.SetBackgroundColor(Constants.Colors.Red.ToAndroid());
 			deleteButton.Visibility = Android.Views.ViewStates.Invisible;
-			var buttonLayoutPArams = new FrameLayout.LayoutParams(ViewGroup.LayoutParams.WrapContent, ViewGroup.LayoutParams.MatchParent, GravityFlags.Right);
+			var buttonLayoutParams = new FrameLayout.LayoutParams(ViewGroup.LayoutParams.WrapContent, ViewGroup.LayoutParams.MatchParent, GravityFlags.Right);
 
 			var frameLayout = new FrameLayout(context);
 			frameLayout.AddView(componentCell, frontComponentLayoutParams);
-			frameLayout.AddView(deleteButton, buttonLayoutPArams);
+			frameLayout.AddView(deleteButton, buttonLayoutParams);
 
 			return frameLayout;
 		}

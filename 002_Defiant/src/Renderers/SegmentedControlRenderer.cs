@@ -53,7 +53,7 @@ namespace Defiant.Droid.Renderers
             _segmentedControl = e.NewElement;
             _segmentedControl.ValueChanged += ValueChanged;
 
-            var spinnerTapable = new RelativeLayout(Context)
+            var spinnerTappable = new RelativeLayout(Context)
             {
                 LayoutParameters = new ViewGroup.LayoutParams(-1, 0)
             };
@@ -82,8 +82,8 @@ namespace Defiant.Droid.Renderers
 
             widget.AddView(_textView);
 
-            spinnerTapable.Click += Click;
-            spinnerTapable.AddView(widget);
+            spinnerTappable.Click += Click;
+            spinnerTappable.AddView(widget);
 
             _valueToId = new Dictionary<string, int>();
 
@@ -94,17 +94,17 @@ namespace Defiant.Droid.Renderers
                 _valueToId.Add(option.Text, option.Value);
             }
 
-            SetNativeControl(spinnerTapable);
+            SetNativeControl(spinnerTappable);
         }
 
         private void Click(object sender, EventArgs e)
         {
 
-            var seletedIndex = _options.IndexOf(_textView.Text);
+            var selectedIndex = _options.IndexOf(_textView.Text);
             var alertBuilder = new AlertDialog.Builder(Context);
             alertBuilder.SetTitle(_segmentedControl.Text);
             alertBuilder.SetIcon(17301659);
-            alertBuilder.SetSingleChoiceItems(_options.ToArray(), seletedIndex, ItemChosen);
+            alertBuilder.SetSingleChoiceItems(_options.ToArray(), selectedIndex, ItemChosen);
             Xamarin.Forms.Device.BeginInvokeOnMainThread(() =>
             {
                 alertBuilder.Show();
