@@ -216,7 +216,7 @@ namespace Defiant
 
             Device.BeginInvokeOnMainThread(() => BusyIndicatorContainer.IsVisible = true);
             var checkTask = viewModel.CheckLightConfiguredAsync();
-            var timeoutFinished = await Task.WhenAny(checkTask, Task.Delay(TimeSpan.FromSeconds(30)));
+            var timeoutFinished = await Task.WhenAny(checkTask, Task.Delay(TimeSpan.FromSeconds(Constants.ConnectionTimeoutSeconds)));
             if (checkTask != timeoutFinished)
             {
                 Device.BeginInvokeOnMainThread(() => BusyIndicatorContainer.IsVisible = false);
@@ -236,7 +236,7 @@ namespace Defiant
             else if (viewModel.IsSaved)
             {
                 var passCheckTask = viewModel.CheckPasswordAsync(viewModel.SavedDevice.Password);
-                var passTimeoutFinished = await Task.WhenAny(passCheckTask, Task.Delay(TimeSpan.FromSeconds(30)));
+                var passTimeoutFinished = await Task.WhenAny(passCheckTask, Task.Delay(TimeSpan.FromSeconds(Constants.ConnectionTimeoutSeconds)));
                 if (passCheckTask != passTimeoutFinished)
                 {
                     Device.BeginInvokeOnMainThread(() => BusyIndicatorContainer.IsVisible = false);

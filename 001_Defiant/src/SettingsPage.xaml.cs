@@ -36,7 +36,7 @@ namespace Defiant
 		{
 
 			int newValue = OnTimeControl.SelectedValue;
-			_viewModel.SetValue(2, newValue);
+			_viewModel.SetValue(Constants.DataTypes.OnTime, newValue);
 		}
 
 		public void FullOnBrightnessValueChanged(object sender, EventArgs e)
@@ -73,7 +73,7 @@ namespace Defiant
 				if (token.IsCancellationRequested)
 					return;
 
-				await _viewModel.SetValue(3, value);
+				await _viewModel.SetValue(Constants.DataTypes.FullOnLevel, value);
 			});
 		}
 
@@ -81,7 +81,7 @@ namespace Defiant
 		{
 
 			int newValue = SensitivityControl.SelectedValue;
-			_viewModel.SetValue(1, newValue);
+			_viewModel.SetValue(Constants.DataTypes.Sensitivity, newValue);
 		}
 
 		public void DualBriteDimmingValueChanged(object sender, EventArgs e)
@@ -116,7 +116,7 @@ namespace Defiant
 				if (token.IsCancellationRequested)
 					return;
 
-				await _viewModel.SetValue(4, value);
+				await _viewModel.SetValue(Constants.DataTypes.DualBriteLevel, value);
 
 			});
 		}
@@ -127,7 +127,7 @@ namespace Defiant
 
 			Device.BeginInvokeOnMainThread(() => { DualBriteDimmingSlider.IsEnabled = DualBriteTimeControl.SelectedText != DefiantResources.Off; });
 
-			_viewModel.SetValue(5, newValue);
+			_viewModel.SetValue(Constants.DataTypes.DualBriteTime, newValue);
 		}
 
 		public void SaveClicked(object sender, EventArgs e)

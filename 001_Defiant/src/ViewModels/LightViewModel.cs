@@ -805,7 +805,7 @@ namespace Defiant.ViewModels
 
             // disconnect after 3 minutes of inactivity
             Task.Factory.StartNew(async () => {
-                await Task.Delay(TimeSpan.FromMinutes(3));
+                await Task.Delay(TimeSpan.FromMinutes(Constants.TimeoutMinutes));
                 if(token.IsCancellationRequested)
                     return;
                 await Disconnect();

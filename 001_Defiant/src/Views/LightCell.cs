@@ -141,7 +141,7 @@ namespace Defiant.Views
             {
                 HorizontalOptions = LayoutOptions.FillAndExpand,
                 VerticalOptions = LayoutOptions.Center,
-                TextColor = Color.FromHex("333333"),
+                TextColor = Constants.Colors.DarkGray,
                 FontSize = 16
             };
             label.SetBinding(Label.TextProperty, "Name");

@@ -20,10 +20,10 @@ namespace Defiant.Droid.Implementation
         }
         public bool IsFirstRun()
         {
-            bool launchedBefore = _preferences.GetBoolean("LaunchedBeforeKey", false);
+            bool launchedBefore = _preferences.GetBoolean(Constants.LaunchedBeforePreferenceKey, false);
             if (!launchedBefore)
             {
-                _editor.PutBoolean("LaunchedBeforeKey", true);
+                _editor.PutBoolean(Constants.LaunchedBeforePreferenceKey, true);
                 _editor.Commit();
             }
 

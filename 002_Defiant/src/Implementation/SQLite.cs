@@ -16,7 +16,7 @@ namespace Defiant.Droid.Implementation
         public SQLiteConnection GetConnection()
         {
             var documentsPath = System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal);
-            var path = Path.Combine(documentsPath, "Defiant.db3");
+            var path = Path.Combine(documentsPath, Constants.DatabaseFilename);
 
             var platform = new SQLitePlatformAndroid();
             var conn = new SQLiteConnection(platform, path);
