@@ -25,8 +25,7 @@ namespace Defiant
 			if (service == null)
 				return null;
 
-			var characteristic = await service.GetCharacteristicAsync (Constants.Characteristics.Command);
-			return characteristic;
+			return await service.GetCharacteristicAsync (Constants.Characteristics.Command);
 		}
 
 		public LightListener Listener { get; private set; }

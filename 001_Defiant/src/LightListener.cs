@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Threading.Tasks;
 using Robotics.Mobile.Core.Bluetooth.LE;
 using Defiant.Events;
-using System.Text;
 
 namespace Defiant
 {
@@ -80,11 +79,6 @@ namespace Defiant
 
 		private void CharacteristicValueUpdated (object sender, CharacteristicReadEventArgs args) {
 			var value = args.Characteristic.Value;
-
-			var sb = new StringBuilder ();
-			foreach (var b in value) {
-				sb.AppendFormat ("{0:x2}", b);
-			}
 
 			switch (value [1]) {
 			case 0x02: // Authentication Messages

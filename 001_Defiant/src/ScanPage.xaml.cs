@@ -144,7 +144,7 @@ namespace Defiant
 
         void StartScan()
         {
-            var noViewModel = _allLights.FirstOrDefault(x => (x as NoLightViewModel) != null);
+            var noViewModel = _allLights.FirstOrDefault(x => x is NoLightViewModel);
             if (noViewModel != null)
                 _allLights.Remove(noViewModel);
 

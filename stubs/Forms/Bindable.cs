@@ -23,11 +23,9 @@ namespace Xamarin.Forms
         internal object DefaultValue { get; }
         internal BindingMode DefaultBindingMode { get; }
 
-        public static BindableProperty Create<TDeclarer, TPropertyType>(Expression<Func<TDeclarer, TPropertyType>> getter, TPropertyType defaultValue,
-            BindingMode defaultBindingMode = BindingMode.OneWay, Delegate validateValue = null, Delegate propertyChanged = null,
-            Delegate propertyChanging = null, Delegate coerceValue = null)
+        public static BindableProperty Create<TDeclarer, TPropertyType>(Expression<Func<TDeclarer, TPropertyType>> getter, TPropertyType defaultValue)
         {
-            return new BindableProperty(((MemberExpression)getter.Body).Member.Name, defaultValue, defaultBindingMode);
+            return new BindableProperty(((MemberExpression)getter.Body).Member.Name, defaultValue, BindingMode.OneWay);
         }
 
         internal static BindableProperty Create(string name, object defaultValue, BindingMode mode = BindingMode.OneWay)

@@ -13,8 +13,7 @@ namespace Defiant.Helpers
 
         public LanguageHelper()
         {
-            var mgr = DependencyService.Get<ILocalize>();
-            _ci = mgr.GetCultureInfo();
+            _ci = DependencyService.Get<ILocalize>().GetCultureInfo();
 
         }
 

@@ -28,7 +28,7 @@ namespace Defiant.Helpers
             {
                 return string.Empty;
             }
-            var resMgr = new ResourceManager(ResourceId, IntrospectionExtensions.GetTypeInfo(typeof(TranslateExtension)).Assembly);
+            var resMgr = new ResourceManager(ResourceId, typeof(TranslateExtension).GetTypeInfo().Assembly);
             var translation = resMgr.GetString(Text, ci);
 
             if (translation == null)

@@ -4,7 +4,7 @@ namespace Defiant.Views
 {
 	public class SegmentedControlOption : View
 	{
-		public static readonly BindableProperty TextProperty = BindableProperty.Create((SegmentedControlOption x) => x.Text, string.Empty, BindingMode.OneWay, null, null, null, null);
+		public static readonly BindableProperty TextProperty = BindableProperty.Create((SegmentedControlOption x) => x.Text, string.Empty);
 		public static readonly BindableProperty ValueProperty = BindableProperty.Create((SegmentedControlOption x) => x.Value, 0);
 
 		public SegmentedControlOption ()

@@ -25,8 +25,8 @@ namespace Defiant.Droid.Implementation
 
 			if (height > maxHeight || width > maxWidth)
 			{
-				var heightRatio = (int)(height / 2);
-				var widthRatio = (int)(width / 2);
+				var heightRatio = height / 2;
+				var widthRatio = width / 2;
 
 				while (heightRatio / inSampleSize > maxHeight && widthRatio / inSampleSize > maxWidth)
 					inSampleSize *= 2;

@@ -19,10 +19,7 @@ namespace Defiant.Droid.Implementation
             var path = Path.Combine(documentsPath, Constants.DatabaseFilename);
 
             var platform = new SQLitePlatformAndroid();
-            var conn = new SQLiteConnection(platform, path);
-            // Return the database connection 
-
-            return conn;
+            return new SQLiteConnection(platform, path);
         }
     }
 }

@@ -139,9 +139,7 @@ namespace Defiant.Droid.Renderers
             if (itemSource == null)
                 return null;
 
-            var item = itemSource.ElementAtOrDefault(position - 1); // Covers both index bounds
-
-            return item;
+            return itemSource.ElementAtOrDefault(position - 1); // Covers both index bounds
         }
 
         #endregion
