@@ -55,19 +55,19 @@ namespace Defiant.Droid.Renderers
 
             var spinnerTappable = new RelativeLayout(Context)
             {
-                LayoutParameters = new ViewGroup.LayoutParams(-1, 0)
+                LayoutParameters = new ViewGroup.LayoutParams(ViewGroup.LayoutParams.MatchParent, 0)
             };
 
             var widget = new LinearLayout(Context)
             {
-                LayoutParameters = new ViewGroup.LayoutParams(-1, -2)
+                LayoutParameters = new ViewGroup.LayoutParams(ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.WrapContent)
             };
             widget.Orientation = Android.Widget.Orientation.Vertical;
             
             var lblTitle = new TextView(Context)
             {
                 Text = e.NewElement.Text,
-                LayoutParameters = new ViewGroup.LayoutParams(-2, -2)
+                LayoutParameters = new ViewGroup.LayoutParams(ViewGroup.LayoutParams.WrapContent, ViewGroup.LayoutParams.WrapContent)
             };
             lblTitle.SetTextColor(Xamarin.Forms.Color.Black.ToAndroid());
             widget.AddView(lblTitle);
@@ -75,7 +75,7 @@ namespace Defiant.Droid.Renderers
             _textView = new TextView(Context)
             {
                 Text = e.NewElement.SelectedText,
-                LayoutParameters = new ViewGroup.LayoutParams(-2, -2)
+                LayoutParameters = new ViewGroup.LayoutParams(ViewGroup.LayoutParams.WrapContent, ViewGroup.LayoutParams.WrapContent)
             };
 
             _textView.SetTextColor(Xamarin.Forms.Color.FromHex("4D4D4D").ToAndroid());
